@@ -39,6 +39,17 @@ namespace CustomComponents
             this.ResumeLayout(false);
         }
 
+        /// <summary>
+        /// Under Mono the windows that draw the header and the rows cover the list's own window,
+        /// which then gets no first paint; one is asked for here, so that embedded controls lie on
+        /// their cells from the start.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            Invalidate();
+        }
+
         public CustomComponents.ListViewItemCollection Items
         {
             get
@@ -305,7 +316,7 @@ namespace CustomComponents
                 {
                     if (sb.Length > 0) sb.Append("\n");
                     bool first = true;
-                    foreach (ListViewItem.ListViewSubItem subItem in item.SubItems)
+                    foreach (System.Windows.Forms.ListViewItem.ListViewSubItem subItem in item.SubItems)
                     {
                         if (first)
                         {
