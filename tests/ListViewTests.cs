@@ -93,15 +93,21 @@ namespace Tests
             {
                 ListView list = Show(form, NewList());
                 list.ColumnsAutoResize = true;
+                list.Width += 100;
+                int sum = list.Columns[0].Width + list.Columns[1].Width + list.Columns[2].Width;
+                Assert.InRange(sum, list.ClientSize.Width - 4, list.ClientSize.Width - 1);
+
+                float one = list.Columns[1].Width;
+                float two = list.Columns[2].Width;
                 list.Columns[0].Width = 200;
 
                 int rest = list.ClientSize.Width - 1 - 200;
                 Assert.Equal(200, list.Columns[0].Width);
-                Assert.Equal((int)(rest * (100f / 300f)), list.Columns[1].Width);
-                Assert.Equal((int)(rest * (200f / 300f)), list.Columns[2].Width);
+                Assert.Equal((int)(rest * (one / (one + two))), list.Columns[1].Width);
+                Assert.Equal((int)(rest * (two / (one + two))), list.Columns[2].Width);
 
-                list.Width += 100;
-                int sum = list.Columns[0].Width + list.Columns[1].Width + list.Columns[2].Width;
+                list.Width -= 100;
+                sum = list.Columns[0].Width + list.Columns[1].Width + list.Columns[2].Width;
                 Assert.InRange(sum, list.ClientSize.Width - 4, list.ClientSize.Width - 1);
             }
         }
@@ -146,6 +152,13 @@ namespace Tests
 
                 list.Press(Keys.Control | Keys.A);
                 Assert.Equal("a*b*c*", Texts(list));
+
+                // Delete typed in the embedded box edits the box, not the rows.
+                box.Focus();
+                Message msg = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Delete, IntPtr.Zero);
+                box.PreProcessMessage(ref msg);
+                Assert.Equal("a*b*c*", Texts(list));
+                list.Focus();
 
                 list.Items[1].Selected = false;
                 list.Press(Keys.Delete);

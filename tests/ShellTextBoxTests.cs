@@ -98,7 +98,7 @@ namespace Tests
                 box.Type("HEX[[zz]]");
                 box.Type("ls");
                 box.Type("clear");
-                Assert.Equal("echo hi\n\r\x01\x0Als\n\rclear\n\r", Read(remote, 22));
+                Assert.Equal("echo hi\r\n\x01\x0Als\r\nclear\r\n", Read(remote, 22));
                 Assert.Equal("> \r\n> ", box.Text);
 
                 box.Press(Keys.Back, '\b');

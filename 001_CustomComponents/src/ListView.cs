@@ -87,8 +87,8 @@ namespace CustomComponents
                 m_columnsAutoResize = value;
                 if (m_columnsAutoResize)
                 {
-                    // Only ColumnWidthChanged is attached when enabling. SizeChanged gets attached
-                    // by ColumnsResize itself.
+                    // The columns follow both a column's new width and the control's size.
+                    this.SizeChanged += ColumnsResize;
                     ColumnWidthChanged += ProcessOnColumnWidthChanged;
                 }
                 else
@@ -116,12 +116,13 @@ namespace CustomComponents
         }
 
         /// <summary>
-        /// Only key-down messages (WM_KEYDOWN 0x100, WM_SYSKEYDOWN 0x104) trigger the shortcuts.
+        /// Only key-down messages (WM_KEYDOWN 0x100, WM_SYSKEYDOWN 0x104) trigger the shortcuts, and
+        /// only while the list itself has the focus, not a label edit box or an embedded control.
         /// The key is still passed on to the base class afterwards.
         /// </summary>
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            if (msg.Msg == 0x100 | msg.Msg == 0x104)
+            if ((msg.Msg == 0x100 | msg.Msg == 0x104) && Focused)
             {
                 switch (keyData)
                 {
@@ -178,12 +179,13 @@ namespace CustomComponents
                     totalSum += lstVw.Columns[i].Width;
                 }
 
-                // The column the user just resized keeps its width. The others share what remains.
+                // The column the user just resized keeps its width. The others share what remains,
+                // none if it is wider than the list, and equally if they all have no width.
                 // Example: width 600, columns 200 (changed), 100 and 200. The others split 400 in
                 // the ratio 100:200, giving 133 and 266. The cast truncates.
                 if (modifiedMin >= 0)
                 {
-                    controlWidth -= lstVw.Columns[modifiedMin].Width;
+                    controlWidth = Math.Max(controlWidth - lstVw.Columns[modifiedMin].Width, 0);
                     totalSum -= lstVw.Columns[modifiedMin].Width;
                 }
 
@@ -192,13 +194,12 @@ namespace CustomComponents
                 {
                     if (i != modifiedMin)
                     {
-                        curPercentage = (float)lstVw.Columns[i].Width / totalSum;
+                        curPercentage = totalSum > 0 ? (float)lstVw.Columns[i].Width / totalSum
+                            : 1f / (lstVw.Columns.Count - (modifiedMin >= 0 ? 1 : 0));
                         lstVw.Columns[i].Width = (int)(controlWidth * curPercentage);
                         sumApplied += lstVw.Columns[i].Width;
                     }
                 }
-                // SizeChanged is first attached here, so resizing with the control starts only
-                // after one pass through this method.
                 lstVw.SizeChanged += ColumnsResize;
                 lstVw.ColumnWidthChanged += ProcessOnColumnWidthChanged;
             }
@@ -219,6 +220,7 @@ namespace CustomComponents
                     if (sub is ListViewItem.ListViewSubItem)
                     {
                         Control cont = ((ListViewItem.ListViewSubItem)sub).Control;
+                        if (cont == null) continue;
                         m_list.Remove(cont);
                         this.Controls.Remove(cont);
                     }
@@ -241,8 +243,7 @@ namespace CustomComponents
 
         /// <summary>
         /// Each sub-item's control is both recorded for repositioning and added as a child control.
-        /// A duplicate or null control makes Dictionary.Add throw. The exception is swallowed, and
-        /// the remaining sub-items of that item are skipped.
+        /// A sub-item with no control, or with one that is already embedded, is passed over.
         /// </summary>
         private void ProcessOnItemsAdded(Object sender, EventArgs e)
         {
@@ -254,6 +255,7 @@ namespace CustomComponents
                     if (sub is ListViewItem.ListViewSubItem)
                     {
                         Control cont = ((ListViewItem.ListViewSubItem)sub).Control;
+                        if (cont == null || m_list.ContainsKey(cont)) continue;
                         m_list.Add(cont, (ListViewItem.ListViewSubItem)sub);
                         this.Controls.Add(cont);
                     }

@@ -236,7 +236,7 @@ namespace CustomComponents
                         m_shellCommandHistoryIndex = m_shellCommandHistory.Count;
 
                         if (AutoNewLine && !is_HEX)
-                            DataStream.Write(new byte[2] { (byte)'\n', (byte)'\r' }, 0, 2);
+                            DataStream.Write(new byte[2] { (byte)'\r', (byte)'\n' }, 0, 2);
 
                         processed = true;
                     }
@@ -351,9 +351,10 @@ namespace CustomComponents
                    {
                        string currentText = this.Lines[this.Lines.Length - 1];
 
-                       // Backspace is blocked once the last line is no longer than the prompt, so
-                       // the prompt cannot be erased.
-                       if (currentText.Length <= Prompt.Length)
+                       // Backspace is blocked once the last line is no longer than the prompt, or
+                       // the caret stands right after the prompt, so the prompt cannot be erased.
+                       if (currentText.Length <= Prompt.Length
+                           || (SelectionLength == 0 && SelectionStart <= Text.Length - currentText.Length + Prompt.Length))
                            e.Handled = true;
                    }
                     break;
@@ -547,8 +548,8 @@ namespace CustomComponents
                         }
                     }
 
-                    // manage last hexAscii line
-                    if (count < 16)
+                    // manage last hexAscii line, unless the bytes ended on a full row
+                    if (count > 0)
                     {
                         for (int i = count; i < 16; i++)
                         {
