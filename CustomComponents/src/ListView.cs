@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 
 namespace CustomComponents
@@ -12,7 +11,7 @@ namespace CustomComponents
         private const int WM_PAINT = 0xF;
         private IContainer components = null;
 
-        private Dictionary<Control, ListViewItem.ListViewSubItem> m_list = new Dictionary<Control, ListViewItem.ListViewSubItem>();
+        private Dictionary<Control, ListViewItem.ListViewSubItem> m_embeddedControls = new Dictionary<Control, ListViewItem.ListViewSubItem>();
 
         protected bool m_columnsAutoResize = false;
         protected bool m_allowCopyAndPaste = false;
@@ -61,7 +60,7 @@ namespace CustomComponents
                     m_items = new CustomComponents.ListViewItemCollection(this);
                     m_items.OnAdded += ProcessOnItemsAdded;
                     m_items.OnClear += ProcessOnItemsClear;
-                    m_items.OnRemoved += ProcessOnItemsOnRemoved;
+                    m_items.OnRemoved += ProcessOnItemsRemoved;
                 }
                 return m_items;
             }
@@ -154,7 +153,7 @@ namespace CustomComponents
                 ListView lstVw = (ListView)sender;
                 lstVw.SizeChanged -= ColumnsResize;
                 lstVw.ColumnWidthChanged -= ProcessOnColumnWidthChanged;
-                int modifiedMin = -1;
+                int changedColumn = -1;
                 float totalSum = 0;
                 float curPercentage = 0;
                 // Example: ClientSize.Width 601 gives 600. Columns of 100, 100 and 200 (sum 400)
@@ -162,7 +161,7 @@ namespace CustomComponents
                 int controlWidth = lstVw.ClientSize.Width - 1;
                 if (e is ColumnWidthChangedEventArgs)
                 {
-                    modifiedMin = ((ColumnWidthChangedEventArgs)e).ColumnIndex;
+                    changedColumn = ((ColumnWidthChangedEventArgs)e).ColumnIndex;
                 }
 
                 // With no usable width the handlers are reattached and the columns are left
@@ -183,21 +182,19 @@ namespace CustomComponents
                 // none if it is wider than the list, and equally if they all have no width.
                 // Example: width 600, columns 200 (changed), 100 and 200. The others split 400 in
                 // the ratio 100:200, giving 133 and 266. The cast truncates.
-                if (modifiedMin >= 0)
+                if (changedColumn >= 0)
                 {
-                    controlWidth = Math.Max(controlWidth - lstVw.Columns[modifiedMin].Width, 0);
-                    totalSum -= lstVw.Columns[modifiedMin].Width;
+                    controlWidth = Math.Max(controlWidth - lstVw.Columns[changedColumn].Width, 0);
+                    totalSum -= lstVw.Columns[changedColumn].Width;
                 }
 
-                int sumApplied = 0;
                 for (int i = 0; i < lstVw.Columns.Count; i++)
                 {
-                    if (i != modifiedMin)
+                    if (i != changedColumn)
                     {
                         curPercentage = totalSum > 0 ? (float)lstVw.Columns[i].Width / totalSum
-                            : 1f / (lstVw.Columns.Count - (modifiedMin >= 0 ? 1 : 0));
+                            : 1f / (lstVw.Columns.Count - (changedColumn >= 0 ? 1 : 0));
                         lstVw.Columns[i].Width = (int)(controlWidth * curPercentage);
-                        sumApplied += lstVw.Columns[i].Width;
                     }
                 }
                 lstVw.SizeChanged += ColumnsResize;
@@ -210,7 +207,7 @@ namespace CustomComponents
             ColumnsResize(sender, e);
         }
 
-        private void ProcessOnItemsOnRemoved(Object sender, EventArgs e)
+        private void ProcessOnItemsRemoved(Object sender, EventArgs e)
         {
             try
             {
@@ -221,7 +218,7 @@ namespace CustomComponents
                     {
                         Control cont = ((ListViewItem.ListViewSubItem)sub).Control;
                         if (cont == null) continue;
-                        m_list.Remove(cont);
+                        m_embeddedControls.Remove(cont);
                         this.Controls.Remove(cont);
                     }
                 }
@@ -237,7 +234,7 @@ namespace CustomComponents
         /// </summary>
         private void ProcessOnItemsClear(Object sender, EventArgs e)
         {
-            m_list.Clear();
+            m_embeddedControls.Clear();
             this.Controls.Clear();
         }
 
@@ -255,8 +252,8 @@ namespace CustomComponents
                     if (sub is ListViewItem.ListViewSubItem)
                     {
                         Control cont = ((ListViewItem.ListViewSubItem)sub).Control;
-                        if (cont == null || m_list.ContainsKey(cont)) continue;
-                        m_list.Add(cont, (ListViewItem.ListViewSubItem)sub);
+                        if (cont == null || m_embeddedControls.ContainsKey(cont)) continue;
+                        m_embeddedControls.Add(cont, (ListViewItem.ListViewSubItem)sub);
                         this.Controls.Add(cont);
                     }
                 }
@@ -456,7 +453,7 @@ namespace CustomComponents
                 case WM_PAINT:
                     if (this.View == View.Details)
                     {
-                        foreach (KeyValuePair<Control, ListViewItem.ListViewSubItem> pair in m_list)
+                        foreach (KeyValuePair<Control, ListViewItem.ListViewSubItem> pair in m_embeddedControls)
                         {
                             Rectangle rect = pair.Value.Bounds;
                             pair.Key.Bounds = rect;
