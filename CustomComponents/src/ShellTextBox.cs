@@ -219,7 +219,7 @@ namespace CustomComponents
                             is_HEX = true;
                             // Returns null for malformed hex, so nothing is sent. Because is_HEX
                             // is set, no line terminator is sent either.
-                            bytesToSend = GetHexaString(command);
+                            bytesToSend = GetHexBytes(command);
                         }
                         else
                         {
@@ -252,7 +252,7 @@ namespace CustomComponents
             return processed;
         }
 
-        private byte[] GetHexaString(string value) 
+        private byte[] GetHexBytes(string value) 
         {
             byte[] response;
 
@@ -308,7 +308,7 @@ namespace CustomComponents
                     if (lastLine.Length > 0)
                         UpdateLastLine(string.Format("{0}{1}", Prompt, lastLine));
                     else
-                        AppendText(string.Format("{0}", Prompt));
+                        AppendText(Prompt);
                 }
             }
         }
@@ -336,10 +336,9 @@ namespace CustomComponents
         // enter key beeps
         private void ProcessKeyPress(object sender, KeyPressEventArgs e)
         {
-           // KeyChar 13 and 8 match ConsoleKey.Enter and ConsoleKey.Backspace.
-           switch ((ConsoleKey)e.KeyChar)
+           switch (e.KeyChar)
            {
-               case ConsoleKey.Enter:
+               case '\r':
                    {
                        ProcessCommand(sender, e);
                        AppendText("\r\n");
@@ -347,7 +346,7 @@ namespace CustomComponents
                        e.Handled = true;
                    }
                    break;
-               case ConsoleKey.Backspace:        
+               case '\b':
                    {
                        string currentText = this.Lines[this.Lines.Length - 1];
 
@@ -507,7 +506,7 @@ namespace CustomComponents
                 // Only ReceiveCallback raises this event, and it always passes
                 // BytesReceivedEventArgs. Any other argument type throws, and the exception
                 // message is shown in the box.
-                BytesReceivedEventArgs args = (BytesReceivedEventArgs)(object)e;
+                BytesReceivedEventArgs args = (BytesReceivedEventArgs)e;
                 // Only append char if hex show is desable
                 string hexLine = " | ";
                 string hexAsciiCode = "";
